@@ -396,7 +396,7 @@ namespace BurracoWebUpdaterZIP
 				
 				if (m_usUpdateState == UpdateState.PhaseDownloadFiles)
 					m_bFailDownloadBurracoFile = true;
-				else if (m_usUpdateState == UpdateState.PhaseDownloadUpdateList)
+				else if (m_usUpdateState == UpdateState.PhaseDownloadingUpdateList)
 					m_bFailDownloadUpdateList = true;
 				
 				m_usUpdateState = UpdateState.UpdateFailed;
@@ -445,7 +445,7 @@ namespace BurracoWebUpdaterZIP
 					m_iLogger.Debug("m_bFailDownloadBurracoFile = true;");
 					m_bFailDownloadBurracoFile = true;
 				}
-				else if (m_usUpdateState == UpdateState.PhaseDownloadUpdateList)
+				else if (m_usUpdateState == UpdateState.PhaseDownloadingUpdateList)
 				{
 					m_iLogger.Debug("m_bFailDownloadUpdateList = true;");
 					m_bFailDownloadUpdateList = true;
@@ -740,6 +740,7 @@ namespace BurracoWebUpdaterZIP
 								}
 							}
 							
+							OnCompareVersionPhaseCompleted(this, new EventArgs());
 							m_usUpdateState = UpdateState.PhaseDownloadFiles;
 						}
 						else if (m_usUpdateState == UpdateState.PhaseDownloadFiles)
