@@ -79,29 +79,32 @@ namespace BurracoWebUpdaterZIP.Tests
         [Fact]
         public void UpdateButtonAgainstAnUnreachableServerReportsTheError()
         {
-            bool bClicked = false;
-            string sDetails = null;
-            bool bClosed = RunOnForm(bwuctrl =>
+            using (UpdateSite site = new UpdateSite())
             {
-                bwuctrl.ServerURL = "http://127.0.0.1:" + UpdateSite.FreePort() + "/update.xml";
-                bwuctrl.DownloadPath = UpdateSite.UpdaterPath(Path.Combine(Path.GetTempPath(), "bwu-" + Guid.NewGuid().ToString("N")));
-                bwuctrl.ServerType = ServerType.Http;
-            }, (form, bwuctrl) =>
-            {
-                if (!bClicked)
+                bool bClicked = false;
+                string sDetails = null;
+                bool bClosed = RunOnForm(bwuctrl =>
                 {
-                    bClicked = true;
-                    bwuctrl.UpdateButton.PerformClick();
-                }
-                else if (bwuctrl.UpdateButton.Enabled && bwuctrl.UpdateButton.Text == "Chiudi")
+                    bwuctrl.ServerURL = "http://127.0.0.1:" + UpdateSite.FreePort() + "/update.xml";
+                    bwuctrl.DownloadPath = UpdateSite.UpdaterPath(site.DownloadDir);
+                    bwuctrl.ServerType = ServerType.Http;
+                }, (form, bwuctrl) =>
                 {
-                    sDetails = bwuctrl.DetailsUpdate.Text;
-                    form.Close();
-                }
-            });
+                    if (!bClicked)
+                    {
+                        bClicked = true;
+                        bwuctrl.UpdateButton.PerformClick();
+                    }
+                    else if (bwuctrl.UpdateButton.Enabled && bwuctrl.UpdateButton.Text == "Chiudi")
+                    {
+                        sDetails = bwuctrl.DetailsUpdate.Text;
+                        form.Close();
+                    }
+                });
 
-            Assert.True(bClosed);
-            Assert.Contains("\nErrore: ", sDetails);
+                Assert.True(bClosed);
+                Assert.Contains("\nErrore: ", sDetails);
+            }
         }
     }
 }
