@@ -320,6 +320,10 @@ namespace BurracoWebUpdaterZIP
 			catch (Exception ex)
 			{
 				m_iLogger.Error("\nErrMsg = " + ex.Message + "\nStackTrace =\n" + ex.StackTrace);
+				if (fsFileOut != null)
+					fsFileOut.Close();
+				if (zis != null)
+					zis.Close();
 				m_usUpdateState = UpdateState.UpdateFailed;
 				m_bFailDecompressBurracoFile = true;
 				eea = new ErrorEvtArgs(ex.Message, string.Empty);
@@ -355,7 +359,7 @@ namespace BurracoWebUpdaterZIP
 
 				m_iByteRead = m_sResponseStream.Read(m_bBufferRead, 0, m_bBufferRead.Length);
 				while ((m_iByteRead > 0) && 
-					(m_iTotalByteRead < m_httpwrResponse.ContentLength))
+					((m_httpwrResponse.ContentLength < 0) || (m_iTotalByteRead < m_httpwrResponse.ContentLength)))
 				{
 					dfa = new DownloadingFileArgs(m_sFullFileServerName, m_sFullFileLocalName,
 						Path.GetDirectoryName(m_sFullFileServerName), 
@@ -477,6 +481,11 @@ namespace BurracoWebUpdaterZIP
 				if (m_stServerType == ServerType.Http)
 				{
 					m_usUpdateState = UpdateState.PhaseDownloadUpdateList;
+					m_alFilesToCompare.Clear();
+					m_alFilesToDownload.Clear();
+					m_alFilesToDelete.Clear();
+					m_alFilesToUpdate.Clear();
+					m_alFilesToRemove.Clear();
 					while ((m_usUpdateState != UpdateState.UpdateCompleted) &&
 						(m_usUpdateState != UpdateState.UpdateFailed))
 					{
@@ -558,8 +567,8 @@ namespace BurracoWebUpdaterZIP
 
 									al1 = new ArrayList();
 									al1.Add(sListFileName);
-									al1.Add(xnFile.Attributes["version"].Value);
-									al1.Add(xnFile.Attributes["remove"].Value);
+									al1.Add(xnFile.Attributes["version"]?.Value);
+									al1.Add(xnFile.Attributes["remove"]?.Value);
 									m_alFilesToCompare.Add(al1);
 								}
 
@@ -664,7 +673,7 @@ namespace BurracoWebUpdaterZIP
 												if (sVersionSplitted.Length < 4)
 												{
 													m_sVersionFileServerName = string.Empty;
-													if ((sVersionSplitted.Length == 1) && (!sVersionSplitted[0].Equals(string.Empty)))
+													if (!sVersionSplitted[0].Equals(string.Empty))
 													{
 														for(iIndex = 0; iIndex < sVersionSplitted.Length; iIndex++)
 														{
@@ -1067,6 +1076,8 @@ namespace BurracoWebUpdaterZIP
 			catch (Exception ex)
 			{
 				m_iLogger.Error("\nErrMsg = " + ex.Message + "\nStackTrace =\n" + ex.StackTrace);
+				if (zis != null)
+					zis.Close();
 				return null;
 			}
 		}

@@ -39,10 +39,9 @@ namespace BurracoWebUpdaterZIP
         private ServerType m_stServerType;
 
         /// <summary>
-        /// Static, so every instance of this control shares the updater created by the most recent
-        /// click.
+        /// The updater created by this control's most recent click.
         /// </summary>
-        private static BurracoWebUpdater bwu;
+        private BurracoWebUpdater bwu;
 
         private Boolean m_bRestart;
         private Boolean m_bAutoStart;

@@ -29,21 +29,32 @@ namespace BurracoWebUpdaterZIP.Tests
                 string sDll = typeof(BurracoWebUpdater).Assembly.Location;
                 File.Copy(sDll, Path.Combine(site.ProgramDir, "newer.dll"));
                 File.Copy(sDll, Path.Combine(site.ProgramDir, "current.dll"));
+                File.Copy(sDll, Path.Combine(site.ProgramDir, "short.dll"));
                 site.List(new[] { "newer.dll.zip", "1.0.0.1", "false" },
+                    new[] { "short.dll.zip", "1.1", "false" },
                     new[] { "current.dll.zip", "1.0.0.0", "false" },
                     new[] { "sub/missing.txt.zip", "1.0.0.0", "false" });
                 site.Files["newer.dll.zip"] = UpdateSite.Zip("newer.dll", "new dll");
                 site.Files["current.dll.zip"] = UpdateSite.Zip("current.dll", "must not be installed");
+                site.Files["short.dll.zip"] = UpdateSite.Zip("short.dll", "short version");
                 site.Files["sub/missing.txt.zip"] = UpdateSite.Zip("missing.txt", "missing file");
 
                 List<string> events = Run(site.NewUpdater(site.ListUrl));
 
-                Assert.Equal(new[] { "ListCompleted 3", "CompareCompleted", "UpdateCompleted" }, events);
+                Assert.Equal(new[] { "ListCompleted 4", "CompareCompleted", "UpdateCompleted" }, events);
                 Assert.Equal("new dll", File.ReadAllText(Path.Combine(site.ProgramDir, "newer.dll")));
+                Assert.Equal("short version", File.ReadAllText(Path.Combine(site.ProgramDir, "short.dll")));
                 Assert.Equal(File.ReadAllBytes(sDll), File.ReadAllBytes(Path.Combine(site.ProgramDir, "current.dll")));
                 Assert.Equal("missing file", File.ReadAllText(Path.Combine(site.ProgramDir, "sub", "missing.txt")));
                 Assert.DoesNotContain("current.dll.zip", site.Requested);
                 Assert.Empty(Directory.GetFiles(site.DownloadDir, "*", SearchOption.AllDirectories));
+
+                // A server that sends no Content-Length.
+                site.Chunked = true;
+                site.List(new[] { "chunked.txt.zip", "", "false" });
+                site.Files["chunked.txt.zip"] = UpdateSite.Zip("chunked.txt", "chunked file");
+                Assert.Contains("UpdateCompleted", Run(site.NewUpdater(site.ListUrl)));
+                Assert.Equal("chunked file", File.ReadAllText(Path.Combine(site.ProgramDir, "chunked.txt")));
             }
         }
 

@@ -19,6 +19,10 @@ namespace BurracoWebUpdaterZIP.Tests
         public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
         public readonly List<string> Requested = new List<string>();
         public readonly string BaseUrl;
+        /// <summary>
+        /// Sends the files chunked, with no Content-Length.
+        /// </summary>
+        public bool Chunked;
         private readonly HttpListener m_hlListener = new HttpListener();
 
         public UpdateSite()
@@ -104,7 +108,10 @@ namespace BurracoWebUpdaterZIP.Tests
                     Requested.Add(sName);
                 if (Files.TryGetValue(sName, out data))
                 {
-                    ctx.Response.ContentLength64 = data.Length;
+                    if (Chunked)
+                        ctx.Response.SendChunked = true;
+                    else
+                        ctx.Response.ContentLength64 = data.Length;
                     ctx.Response.OutputStream.Write(data, 0, data.Length);
                 }
                 else
