@@ -494,9 +494,9 @@ namespace BurracoWebUpdaterZIP
 							m_iLogger.Debug("Fase di scaricamento della lista di aggiornamento dei files.");
 
 							int lio = m_sServerURL.LastIndexOf("/");
-							string sFileName2 = m_sServerURL.Substring(lio + 1);
-							m_sFileServerName = sFileName2;
-							m_sFileLocalName = sFileName2;
+							string sUpdateListName = m_sServerURL.Substring(lio + 1);
+							m_sFileServerName = sUpdateListName;
+							m_sFileLocalName = sUpdateListName;
 
 							m_sBaseFileServerName = m_sServerURL;
 							m_sBaseFileLocalName = m_sDownloadPath;
@@ -522,9 +522,9 @@ namespace BurracoWebUpdaterZIP
 							m_bFailDownloadUpdateList = false;
 							m_bFailDownloadBurracoFile = false;
 
-							GetResponseAsyncDelegate rad = new GetResponseAsyncDelegate(GetResponseAsync);
-							IAsyncResult iar = rad.BeginInvoke(null, null);
-							rad.EndInvoke(iar);
+							GetResponseAsyncDelegate grad = new GetResponseAsyncDelegate(GetResponseAsync);
+							IAsyncResult iar = grad.BeginInvoke(null, null);
+							grad.EndInvoke(iar);
 
 							if (m_bFailDownloadUpdateList)
 							{
@@ -779,9 +779,9 @@ namespace BurracoWebUpdaterZIP
 								m_bFailDownloadUpdateList = false;
 								m_bFailDownloadBurracoFile = false;
 
-								GetResponseAsyncDelegate rad = new GetResponseAsyncDelegate(GetResponseAsync);
-								IAsyncResult iar = rad.BeginInvoke(null, null);
-								rad.EndInvoke(iar);
+								GetResponseAsyncDelegate grad = new GetResponseAsyncDelegate(GetResponseAsync);
+								IAsyncResult iar = grad.BeginInvoke(null, null);
+								grad.EndInvoke(iar);
 
 								if (m_bFailDownloadBurracoFile)
 								{
@@ -886,9 +886,9 @@ namespace BurracoWebUpdaterZIP
 								ArrayList alEntries = ReadZipEntries(m_sFullFileLocalName);
 								for (int j = 0; j < alEntries.Count; j++)
 								{
-									string filedir = (string)alEntries[j];
+									string fzName = (string)alEntries[j];
 
-									string fzn = m_sDownloadPath + sRelDir + filedir;
+									string fzn = m_sDownloadPath + sRelDir + fzName;
 									if (IsInsideFolder(m_sDownloadPath, fzn) && File.Exists(fzn))
 									{
 										File.Delete(fzn);
