@@ -482,9 +482,9 @@ namespace BurracoWebUpdaterZIP
             if (this.InvokeRequired)
             {
                 // Crea il delegate
-                bwu_DecompressionFilesPhaseCompletedDelegate dbfcd = new bwu_DecompressionFilesPhaseCompletedDelegate(bwu_DecompressionFilesPhaseCompleted);
+                bwu_DecompressionFilesPhaseCompletedDelegate dfpcd = new bwu_DecompressionFilesPhaseCompletedDelegate(bwu_DecompressionFilesPhaseCompleted);
                 // Avvia l'operazione
-                this.Invoke(dbfcd, new object[] { sender, e });
+                this.Invoke(dfpcd, new object[] { sender, e });
             }
             else
             {
@@ -546,9 +546,9 @@ namespace BurracoWebUpdaterZIP
             if (this.InvokeRequired)
             {
                 // Crea il delegate
-                bwu_DownloadPhaseCompletedDelegate d = new bwu_DownloadPhaseCompletedDelegate(bwu_DownloadPhaseCompleted);
+                bwu_DownloadPhaseCompletedDelegate dpcd = new bwu_DownloadPhaseCompletedDelegate(bwu_DownloadPhaseCompleted);
                 // Avvia l'operazione
-                this.Invoke(d, new object[] { sender, e });
+                this.Invoke(dpcd, new object[] { sender, e });
             }
             else
             {
@@ -639,9 +639,9 @@ namespace BurracoWebUpdaterZIP
             if (this.InvokeRequired)
             {
                 // Crea il delegate
-                bwu_DownloadStartedDelegate dbfcd = new bwu_DownloadStartedDelegate(bwu_DownloadStarted);
+                bwu_DownloadStartedDelegate dsd = new bwu_DownloadStartedDelegate(bwu_DownloadStarted);
                 // Avvia l'operazione
-                this.Invoke(dbfcd, new object[] { sender, dfsa });
+                this.Invoke(dsd, new object[] { sender, dfsa });
             }
             else
             {
@@ -666,9 +666,9 @@ namespace BurracoWebUpdaterZIP
             if (this.InvokeRequired)
             {
                 // Crea il delegate
-                bwu_UpdateCompletedDelegate dbfcd = new bwu_UpdateCompletedDelegate(bwu_UpdateCompleted);
+                bwu_UpdateCompletedDelegate ucd = new bwu_UpdateCompletedDelegate(bwu_UpdateCompleted);
                 // Avvia l'operazione
-                this.Invoke(dbfcd, new object[] { sender, e });
+                this.Invoke(ucd, new object[] { sender, e });
             }
             else
             {
@@ -724,9 +724,9 @@ namespace BurracoWebUpdaterZIP
             if (this.InvokeRequired)
             {
                 // Crea il delegate
-                bwu_DownloadBurracoFileCompletedDelegate d = new bwu_DownloadBurracoFileCompletedDelegate(bwu_DownloadBurracoFileCompleted);
+                bwu_DownloadBurracoFileCompletedDelegate dbfcd = new bwu_DownloadBurracoFileCompletedDelegate(bwu_DownloadBurracoFileCompleted);
                 // Avvia l'operazione
-                this.Invoke(d, new object[] { sender, dfca });
+                this.Invoke(dbfcd, new object[] { sender, dfca });
             }
             else
             {
